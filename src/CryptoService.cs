@@ -58,7 +58,7 @@ namespace MELMEREN {
         public bool KCV(string Key, out string EncryptedData, out string ErrorMessage) {
             ErrorMessage = string.Empty;
             bool success;
-            var data = new byte[8];
+            var data = new byte[16];
             byte[] keyBytes = this.HexToBytes(Key);
             var IV = new byte[16];
             byte[] encryptedDataBytes = null;
@@ -66,6 +66,7 @@ namespace MELMEREN {
                 using ( var AESLib = Aes.Create() ) {
                     AESLib.Key = keyBytes;
                     AESLib.IV = IV;
+                    AESLib.Padding = PaddingMode.None;
                     // Encryption
                     ICryptoTransform encryptor = AESLib.CreateEncryptor(AESLib.Key, AESLib.IV);
                     using ( var msEncrypt = new MemoryStream() ) {

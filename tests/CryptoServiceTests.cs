@@ -20,7 +20,7 @@ namespace MELMEREN {
         public void KCVOfKnownKey() {
             Assert.True(this.Service.KCV(Key, out string kcv, out string error));
             Assert.Equal("", error);
-            Assert.Equal("603d8ccd7521e2961567c024df336785", kcv);
+            Assert.Equal("c6a13b37878f5b826f4f8162a1c8d879", kcv);
         }
         [Fact]
         public void AESEncryptOfKnownText() {

@@ -1,9 +1,11 @@
 namespace MELMEREN {
     using System;
     using System.IO;
+    using System.Runtime.InteropServices;
     using System.Security.Cryptography;
     using System.Text;
-    [System.Runtime.InteropServices.ClassInterfaceAttribute(System.Runtime.InteropServices.ClassInterfaceType.AutoDual)]public class CryptoService : ICryptoService {
+    [ClassInterface(ClassInterfaceType.AutoDual)]
+    public class CryptoService : ICryptoService {
         private byte[] HexToBytes(string hex) {
             var hexLength = hex.Length;
             var bytes = new byte[hexLength / 2];

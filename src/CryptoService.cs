@@ -18,7 +18,7 @@ namespace MELMEREN {
             if ( bytes == null ) {
                 return "";
             }
-            var sb = new System.Text.StringBuilder(bytes.Length * 2);
+            var sb = new StringBuilder(bytes.Length * 2);
             foreach ( byte t in bytes ) {
                 sb.AppendFormat("{0:x2}", t);
             }
